@@ -54,9 +54,9 @@ namespace Maps.Avizo.Common
                 PointLength topRight = GetTransformedPointFromStagePosition(inputLayer, area.CornerTopRight);
                 PointLength bottomRight = GetTransformedPointFromStagePosition(inputLayer, area.CornerBottomRight);
                 PointLength topLeft = GetTransformedPointFromStagePosition(inputLayer, area.CornerTopLeft);
-                var wVector = new Vector(topRight.X.GetValue(currentUnit) - bottomRight.X.GetValue(currentUnit), topRight.Y.GetValue(currentUnit) - bottomRight.Y.GetValue(currentUnit));
+                var hVector = new Vector(topRight.X.GetValue(currentUnit) - bottomRight.X.GetValue(currentUnit), topRight.Y.GetValue(currentUnit) - bottomRight.Y.GetValue(currentUnit));
 
-                var hVector = new Vector(topRight.X.GetValue(currentUnit) - topLeft.X.GetValue(currentUnit), topRight.Y.GetValue(currentUnit) - topLeft.Y.GetValue(currentUnit));
+                var wVector = new Vector(topRight.X.GetValue(currentUnit) - topLeft.X.GetValue(currentUnit), topRight.Y.GetValue(currentUnit) - topLeft.Y.GetValue(currentUnit));
 
                 var height = new Fei.Types.Length(hVector.Length, currentUnit).ToBaseType();
                 var width = new Fei.Types.Length(wVector.Length, currentUnit).ToBaseType();
@@ -121,7 +121,7 @@ namespace Maps.Avizo.Common
 
             var pt = new Point(x, y);
 
-            var matrix = new Matrix();
+            var matrix = Matrix.Identity;
             matrix.RotateAt(Angle.FromRadians(layer.LayerRotation.Radians).Degrees, layer.StagePosition.X.Value.Meters, layer.StagePosition.Y.Value.Meters);
 
             pt = matrix.Transform(pt);
