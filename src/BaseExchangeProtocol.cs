@@ -50,7 +50,7 @@ namespace Maps.Avizo.Common
                         // all interfaces; otherwise the connection picks the listener itself. The
                         // returned port is sent so the tool knows where to reply.
                         int port = conn.StartListening(withPortForwarding ? new System.Net.Sockets.TcpListener(System.Net.IPAddress.Any, settings.MapsPort) : null);
-                        conn.SendData("set s [file exists [file normalize {0}]]; app send $s {1} {2};", AvizoAppHelper.UpdatePathFormat(avizoCsv), settings.MapsHost, port);
+                        conn.SendData(TclCommands.GetSharedFileExists, AvizoAppHelper.UpdatePathFormat(avizoCsv), settings.MapsHost, port);
                         if (!conn.TryReceiveMessage(out var replyMsgFromAvizo))
                         {
                             throw new CommunicationException("Connectivity issue: Maps did not receive any reply from " + avizoAppName + "." + Environment.NewLine + "Please verify connection settings.");
