@@ -90,7 +90,7 @@ namespace Maps.Avizo.Common.Tests
         [Fact]
         public void ConnectionIsNotReadyWhenTheToolSeesAnotherFolder()
         {
-            settings.AvizoHostSharedPath = Path.GetTempPath();
+            settings.AvizoHostSharedPath = Path.Combine(sharedFolder, "elsewhere");
 
             Assert.False(protocol.IsConnectionReady(out string message));
             Assert.Contains("are NOT pointing to the same path", message);

@@ -62,11 +62,13 @@ namespace Maps.Avizo.Common.Tests
             var viewModel = new SettingsViewModel(settings);
             Assert.True(viewModel.IsValid);
 
+            viewModel.AvizoSharedFolder = "/mnt/exchange";
             viewModel.MapsSharedFolder = Path.Combine(folder, Guid.NewGuid().ToString());
             Assert.False(viewModel.IsValid);
             Assert.Equal("Folder path is not accessible.", viewModel[nameof(SettingsViewModel.MapsSharedFolder)]);
 
             viewModel.MapsSharedFolder = folder;
+            Assert.True(viewModel.IsValid);
             Assert.Equal(string.Empty, viewModel[nameof(SettingsViewModel.MapsSharedFolder)]);
             Assert.Throws<ValidationException>(() => viewModel.MapsSharedFolder = " ");
             Assert.Equal(" ", viewModel.MapsSharedFolder);
