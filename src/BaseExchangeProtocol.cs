@@ -37,11 +37,11 @@ namespace Maps.Avizo.Common
             var test = Path.Combine(settings.MapsHostSharedPath, Constants.TestFileName);
             var avizoCsv = Path.Combine(settings.AvizoHostSharedPath, Constants.TestFileName);
 
-            // The file is created before the lock, but it is deleted in the finally block whether
-            // or not the exchange succeeds.
-            File.Create(test).Close();
             lock (sharedFolderLocker)
             {
+                // The file is created inside the lock, so a concurrent check cannot delete it
+                // first; it is deleted in the finally block whether or not the exchange succeeds.
+                File.Create(test).Close();
                 try
                 {
                     using (ITcpConnection conn = tcpConnectionFactory.CreateTcpConnection(settings.AvizoHost, settings.AvizoPort, cancelToken, timeout))

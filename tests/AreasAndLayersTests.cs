@@ -17,11 +17,12 @@ namespace Maps.Avizo.Common.Tests
     public class AreasAndLayersTests : IDisposable
     {
         const string Header = "BaryCenterX,BaryCenterY,EigenVec1X,EigenVec1Y,ExtentMin1,ExtentMax1,ExtentMin2,ExtentMax2";
-        // Regions in the file's micrometers: a 6 x 2 axis-aligned one, one only 0.04 nm tall, a
-        // 4 x 2 one whose axis turns counter-clockwise once Y is flipped, and a 2 x 2 one.
+        // Regions in the file's micrometers: a 6 x 2 axis-aligned one with an extent signed '+',
+        // one only 0.04 nm tall, a 4 x 2 one whose axis turns counter-clockwise once Y is flipped,
+        // and a 2 x 2 one.
         static readonly string[] Regions =
         {
-            "30,40,1,0,-3,3,-1,1",
+            "30,40,1,0,-3,+3,-1,1",
             "50,50,1,0,-3,3,-0.00002,0.00002",
             "60,50,0.8,-0.6,-2,2,-1,1",
             "20,70,1,0,-1,1,-1,1"

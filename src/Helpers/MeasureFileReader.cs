@@ -47,7 +47,7 @@ namespace Maps.Avizo.Common.Helpers
             {
                 // The first line of the file is skipped, so the header is the second line and data
                 // starts on the third.
-                var lines = File.ReadAllLines(measuresFilePath, Encoding.UTF7).Skip(1);
+                var lines = File.ReadAllLines(measuresFilePath, Encoding.UTF8).Skip(1);
                 var header = lines.First().Split(separatorField);
 
                 // Each row is parsed against the header, so columns may come in any order.
