@@ -45,7 +45,7 @@ namespace Maps.Avizo.Common
             ILayer lastLayerCreated = null;
             double progress = 0d;
             int i = 1;
-            string firstRealLayerName = patternLayerName;
+            string layerName = patternLayerName;
             foreach (AvizoAreaOfInterest area in areas)
             {
                 if (cancellationToken.IsCancellationRequested) return null;
@@ -73,21 +73,21 @@ namespace Maps.Avizo.Common
 
                     // Only the first created layer passes checkDisplayName as true; later names
                     // are built here to differ, so they are not checked.
-                    lastLayerCreated = CreateLayerFrom(inputLayer, parentNewLayer, firstRealLayerName, center, width, height, layerRotation, i == 1);
+                    lastLayerCreated = CreateLayerFrom(inputLayer, parentNewLayer, layerName, center, width, height, layerRotation, i == 1);
 
                     // The first layer keeps the pattern name and the next gets " (1)" appended;
                     // later ones replace the number, so with pattern "Roi" the layers are named
                     // "Roi", "Roi (1)", "Roi (2)" and so on.
                     if (i == 1)
                     {
-                        firstRealLayerName =
-                            $"{firstRealLayerName} ({i})"; //Format the original name before automatically changing it
+                        layerName =
+                            $"{layerName} ({i})"; //Format the original name before automatically changing it
                     }
                     else
                     {
                         // This replaces every parenthesised number in the name, including one
                         // already present in the pattern itself.
-                        firstRealLayerName = Regex.Replace(firstRealLayerName, "\\([0-9]+\\)", $"({i})");
+                        layerName = Regex.Replace(layerName, "\\([0-9]+\\)", $"({i})");
                     }
 
                     i++;
