@@ -126,9 +126,7 @@ namespace Maps.Avizo.Common
 
             pt = matrix.Transform(pt);
 
-            Matrix aggregatedMatrix = layer.AggregatedTransform;
-
-            pt = aggregatedMatrix.Transform(pt);
+            pt = layer.AggregatedTransform.Transform(pt);
 
             return new PointLength(pt.X, pt.Y, LinearUnit.Meters);
         }

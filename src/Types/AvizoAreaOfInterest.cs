@@ -18,9 +18,7 @@ namespace Maps.Avizo.Common.Types
             // result is the axis-aligned box area. For example, corners at (0,4) and (3,0) give an
             // area of 12.
             PointLength sizePt = CornerTopLeft - CornerBottomRight;
-            double area = Math.Abs(sizePt.X.GetValue(unit) * sizePt.Y.GetValue(unit));
-
-            return area;
+            return Math.Abs(sizePt.X.GetValue(unit) * sizePt.Y.GetValue(unit));
         }
     }
 }
