@@ -34,14 +34,14 @@ namespace Maps.Avizo.Common
         /// </summary>
         public bool AreSharedFolderCompatible(CancellationToken cancelToken, TimeSpan timeout, bool withPortForwarding = false)
         {
-            var test = Path.Combine(settings.MapsHostSharedPath, Constants.TestFileName);
-            var avizoCsv = Path.Combine(settings.AvizoHostSharedPath, Constants.TestFileName);
+            var mapsTestFile = Path.Combine(settings.MapsHostSharedPath, Constants.TestFileName);
+            var avizoTestFile = Path.Combine(settings.AvizoHostSharedPath, Constants.TestFileName);
 
             lock (sharedFolderLocker)
             {
                 // The file is created inside the lock, so a concurrent check cannot delete it
                 // first; it is deleted in the finally block whether or not the exchange succeeds.
-                File.Create(test).Close();
+                File.Create(mapsTestFile).Close();
                 try
                 {
                     using (ITcpConnection conn = tcpConnectionFactory.CreateTcpConnection(settings.AvizoHost, settings.AvizoPort, cancelToken, timeout))
@@ -50,7 +50,7 @@ namespace Maps.Avizo.Common
                         // all interfaces; otherwise the connection picks the listener itself. The
                         // returned port is sent so the tool knows where to reply.
                         int port = conn.StartListening(withPortForwarding ? new System.Net.Sockets.TcpListener(System.Net.IPAddress.Any, settings.MapsPort) : null);
-                        conn.SendData(TclCommands.GetSharedFileExists, AvizoAppHelper.UpdatePathFormat(avizoCsv), settings.MapsHost, port);
+                        conn.SendData(TclCommands.GetSharedFileExists, AvizoAppHelper.UpdatePathFormat(avizoTestFile), settings.MapsHost, port);
                         if (!conn.TryReceiveMessage(out var replyMsgFromAvizo))
                         {
                             throw new CommunicationException("Connectivity issue: Maps did not receive any reply from " + avizoAppName + "." + Environment.NewLine + "Please verify connection settings.");
@@ -70,7 +70,7 @@ namespace Maps.Avizo.Common
                 }
                 finally
                 {
-                    File.Delete(test);
+                    File.Delete(mapsTestFile);
                 }
             }
         }
